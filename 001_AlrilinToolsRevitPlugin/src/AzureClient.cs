@@ -1,0 +1,198 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Windows.Media.Imaging;
+using Alrilin.Tools.RevitPlugin.Model;
+using Alrilin.Tools.RevitPlugin.Resources;
+using Alrilin.Shared.Core;
+
+namespace Alrilin.Tools.RevitPlugin
+{
+    internal class AzureClient
+    {
+        private const string _assetsBlobBaseUrl = "https://storage.example/assets/";
+        private const string _assetsBlobSas = "?YOUR_ASSETS_SAS_TOKEN";
+        private const string _pluginBaseUrl = "https://storage.example/plugin/";
+        private const string _pluginBlobSas = "?YOUR_PLUGIN_SAS_TOKEN";
+        private const string _pluginReleaseNotes = "ReleaseNotes.new.xml";
+        private const string _pluginSettings = "Settings.new.xml";
+        private const string _installerFileName = "R. Alrilin AG - Revit Plugin.exe";
+
+        readonly WebClient _webClient = new();
+
+        private AzureClientProgress _azureProgress;
+        private System.Windows.Window _azureProgressWindow;
+
+        internal ReleaseNotes GetReleaseNotes()
+        {
+            var tempFile = Path.GetTempFileName();
+            var uri = new Uri(_pluginBaseUrl + _pluginReleaseNotes + _pluginBlobSas);
+            using (_webClient)
+            {
+                _webClient.DownloadFile(uri, tempFile);
+            }
+
+            var serializer = new XmlModelSerializer();
+            return serializer.DeSerializeObject<ReleaseNotes>(tempFile);
+        }
+
+        internal Settings GetSettings()
+        {
+            var tempFile = Path.GetTempFileName();
+            var uri = new Uri(_pluginBaseUrl + _pluginSettings + _pluginBlobSas);
+            using (_webClient)
+            {
+                _webClient.DownloadFile(uri, tempFile);
+            }
+
+            var serializer = new XmlModelSerializer();
+            return serializer.DeSerializeObject<Settings>(tempFile);
+        }
+
+        internal string GetInstallerFile()
+        {
+            var uri = new Uri(_pluginBaseUrl + _installerFileName + _pluginBlobSas);
+            var tempFile = Path.GetTempFileName();
+            using (_webClient)
+            {
+                _webClient.DownloadProgressChanged += Client_DownloadProgressChanged();
+                _webClient.DownloadFileCompleted += Client_DownloadFileCompleted;
+                _webClient.DownloadFileAsync(uri, tempFile);
+            }
+
+            _azureProgress = new AzureClientProgress
+            {
+                DownloadTextValue = _installerFileName
+            };
+            _azureProgressWindow = new System.Windows.Window
+            {
+                Title = Resources.Resources.Downloading,
+                Content = _azureProgress,
+                Width = 300,
+                Height = 180,
+                ResizeMode = System.Windows.ResizeMode.NoResize,
+                WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen,
+                Icon = BitmapFrame.Create(new Uri(Constants.ImagePackPath + "Logo-Alrilin.ico"))
+            };
+            var result = _azureProgressWindow.ShowDialog();
+            if (result.HasValue && result.Value == false)
+            {
+                try
+                {
+                    _webClient.CancelAsync();
+                    return null;
+                }
+                catch
+                {
+                }
+            }
+
+            var fileNameTemp = Path.Combine(Path.GetDirectoryName(tempFile), _installerFileName);
+            if (File.Exists(fileNameTemp))
+            {
+                File.Delete(fileNameTemp);
+            }
+            File.Move(tempFile, fileNameTemp);
+
+            return fileNameTemp;
+        }
+
+        internal string DownloadDataFile(string serverZipFileName, string directory)
+        {
+            var uri = new Uri(_pluginBaseUrl + serverZipFileName + _pluginBlobSas);
+            var file = Path.Combine(directory, serverZipFileName);
+            using (_webClient)
+            {
+                _webClient.DownloadProgressChanged += Client_DownloadProgressChanged();
+                _webClient.DownloadFileCompleted += Client_DownloadFileCompleted;
+                _webClient.DownloadFileAsync(uri, file);
+            }
+
+            _azureProgress = new AzureClientProgress
+            {
+                DownloadTextValue = serverZipFileName
+            };
+            _azureProgressWindow = new System.Windows.Window
+            {
+                Title = Resources.Resources.Downloading,
+                Content = _azureProgress,
+                Width = 300,
+                Height = 180,
+                ResizeMode = System.Windows.ResizeMode.NoResize,
+                WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen,
+                Icon = BitmapFrame.Create(new Uri(Constants.ImagePackPath + "Logo-Alrilin.ico"))
+            };
+            var result = _azureProgressWindow.ShowDialog();
+            if (result.HasValue && result.Value == false)
+            {
+                try
+                {
+                    _webClient.CancelAsync();
+                    return null;
+                }
+                catch
+                {
+                }
+            }
+
+            return file;
+        }
+
+        internal void UploadErrorReport(FileInfo errorReport)
+        {
+            try
+            {
+                UploadFile(errorReport);
+            }
+            catch (Exception) { }
+        }
+
+        internal void UploadFeedback(FileInfo feedback)
+        {
+            UploadFile(feedback);
+        }
+
+        private async void UploadFile(FileInfo fileToUpload)
+        {
+            string content = null;
+            using (var reader = fileToUpload.OpenText())
+            {
+                content = reader.ReadToEnd();
+            }
+
+            using (var httpClient = new HttpClient())
+            {
+                var httpContent = new StringContent(content);
+                httpContent.Headers.Add("x-ms-blob-type", "BlockBlob");
+
+                var uploadUrl = _assetsBlobBaseUrl + fileToUpload.Name + _assetsBlobSas;
+                var response = await httpClient.PutAsync(uploadUrl, httpContent);
+                response.EnsureSuccessStatusCode();
+            }
+        }
+
+        #region events
+
+        private System.Net.DownloadProgressChangedEventHandler Client_DownloadProgressChanged()
+        {
+            return new System.Net.DownloadProgressChangedEventHandler((s, e) => 
+            {
+                _azureProgress.ProgressValue = e.ProgressPercentage;
+            });
+        }
+
+        private void Client_DownloadFileCompleted(object? sender, System.ComponentModel.AsyncCompletedEventArgs e)
+        {
+            _azureProgress.ProgressValue = 0;
+
+            if (!_azureProgressWindow.DialogResult.HasValue)
+            {
+                _azureProgressWindow.DialogResult = true;
+            }
+            _azureProgressWindow.Close();
+        }
+
+        #endregion
+    }
+}
