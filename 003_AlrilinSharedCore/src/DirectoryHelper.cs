@@ -33,7 +33,7 @@ namespace Alrilin.Shared.Core
             Directory.Delete(directoryToDelete, true);
             DateTime deleteTime = DateTime.Now;
             // Deletion can complete after Directory.Delete returns, so existence is polled every
-            // half second until the timeout runs out; a zero timeout skips polling and throws at
+            // half second until the timeout runs out; a zero timeout skips polling and only checks
             // once.
             while (deleteTime.Add(timeout) > DateTime.Now)
             {
@@ -47,7 +47,8 @@ namespace Alrilin.Shared.Core
                 }
             }
 
-            throw new TimeoutException("The directory " + directoryToDelete + " cannot be deleted.");
+            if (Directory.Exists(directoryToDelete))
+                throw new TimeoutException("The directory " + directoryToDelete + " cannot be deleted.");
         }
     }
 }

@@ -38,9 +38,9 @@ namespace Alrilin.Shared.Core
         {
             var exceptions = new List<Exception>();
 
-            // The loop runs maxAttemptCount + 1 times: with the default 3 there is one call and up
-            // to three retries, with three sleeps in between.
-            for (int attempted = 0; attempted <= maxAttemptCount; attempted++)
+            // The loop runs maxAttemptCount times: with the default 3 there is one call and up to
+            // two retries, with two sleeps in between.
+            for (int attempted = 0; attempted < maxAttemptCount; attempted++)
             {
                 try
                 {
