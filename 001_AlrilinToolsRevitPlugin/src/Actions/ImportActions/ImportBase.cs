@@ -86,7 +86,7 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
             return taskDialog.Show() == TaskDialogResult.Yes;
         }
 
-        private List<string> ExistingPipeTypePresentInProject<T>(Document activeDocument, Document templateDocument)
+        protected List<string> ExistingPipeTypePresentInProject<T>(Document activeDocument, Document templateDocument)
             where T : MEPCurveType
         {
             try

@@ -11,7 +11,7 @@ using Autodesk.Revit.UI.Selection;
 using Alrilin.Shared.Core;
 using Alrilin.Tools.RevitPlugin.ErrorReport;
 using Serilog;
-using Constants = Alrilin.Tools.RevitPlugin.Resources.Constants;
+using Constants = Alrilin.Tools.RevitPlugin.Constants;
 
 namespace Alrilin.Tools.RevitPlugin.Actions.NumberPipesAction;
 

@@ -1,0 +1,45 @@
+// A stand-in for Revit's API, used to build and test the add-in without Revit.
+namespace Autodesk.Revit.Exceptions
+{
+    public class ApplicationException : System.ApplicationException
+    {
+        public ApplicationException(string message) : base(message)
+        {
+        }
+    }
+
+    public class ArgumentException : ApplicationException
+    {
+        public ArgumentException(string message) : base(message)
+        {
+        }
+    }
+
+    public class ArgumentNullException : ArgumentException
+    {
+        public ArgumentNullException(string message) : base(message)
+        {
+        }
+    }
+
+    public class InvalidOperationException : ApplicationException
+    {
+        public InvalidOperationException(string message) : base(message)
+        {
+        }
+    }
+
+    public class FileNotFoundException : ApplicationException
+    {
+        public FileNotFoundException(string message) : base(message)
+        {
+        }
+    }
+
+    public class OperationCanceledException : ApplicationException
+    {
+        public OperationCanceledException(string message) : base(message)
+        {
+        }
+    }
+}
