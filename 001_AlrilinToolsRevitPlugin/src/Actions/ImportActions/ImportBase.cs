@@ -247,10 +247,9 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
                 }
             }
 
-            // Renaming waits until all deletions are done, so the unsuffixed name is free. Replace
-            // removes every " 2" in the name, not only the trailing one.
+            // Renaming waits until all deletions are done, so the unsuffixed name is free.
             foreach (var t in renameTypes)
-                t.Name = t.Name.Replace(Suffix, "");
+                t.Name = WithoutSuffix(t.Name);
         }
 
         private static void UpdateExistingFamilies(Document activeDocument)
@@ -303,7 +302,7 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
             // This runs after the instances are moved off it.
             foreach (var gr in newTypes.GroupBy(t => t.FamilyName))
             {
-                gr.GroupBy(g => g.Name.Replace(Suffix, "")).ToList()
+                gr.GroupBy(g => WithoutSuffix(g.Name)).ToList()
                     .ForEach(g =>
                     {
                         if (g.Count() > 1)
@@ -319,7 +318,15 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
                 .OfType<FamilySymbol>()
                 .Cast<FamilySymbol>()
                 .Where(t => t.FamilyName.StartsWith(Constants.RNPrefix) && t.Name.EndsWith(Suffix)).ToList()
-                .ForEach(t => t.Name = t.Name.Replace(Suffix, ""));
+                .ForEach(t => t.Name = WithoutSuffix(t.Name));
+        }
+
+        /// <summary>
+        /// Strips only the trailing " 2", so "RN 22 X 2" becomes "RN 22 X".
+        /// </summary>
+        private static string WithoutSuffix(string name)
+        {
+            return name.EndsWith(Suffix) ? name.Substring(0, name.Length - Suffix.Length) : name;
         }
 
         /// <summary>

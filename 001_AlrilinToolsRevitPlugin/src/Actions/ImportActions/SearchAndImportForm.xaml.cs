@@ -32,7 +32,7 @@ public partial class SearchAndImportForm : UserControl
         MediaLabel.Content = $"{RevitPlugin.Resources.Resources.Media}:";
         FamilySearchLabel.Content = $"{RevitPlugin.Resources.Resources.Search}:";
         SelectAllCheckbox.Content = RevitPlugin.Resources.Resources.SelectAll;
-        OpenDetailsButtonText.Text = RevitPlugin.Resources.Resources.OpenDetailsPage;
+        OpenDetailsLinkText.Text = RevitPlugin.Resources.Resources.OpenDetailsPage;
         ImportButton.Content = RevitPlugin.Resources.Resources.ImportDataIntoProject;
         CancelButton.Content = RevitPlugin.Resources.Resources.Cancel;
         

@@ -120,7 +120,7 @@ public class SearchAndImportViewModel : ViewModelBase
                 // Each keystroke starts a one-second timer that carries its own sequence number.
                 // Only the timer matching the latest counter filters, so typing a, b, c filters
                 // once, with timer 3.
-                if (_timerCounter >= (int)state!)
+                if (_timerCounter == (int)state!)
                 {
                     FilterFamilies();
                 }

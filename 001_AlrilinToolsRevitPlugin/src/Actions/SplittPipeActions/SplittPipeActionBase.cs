@@ -16,7 +16,7 @@ public abstract class SplittPipeActionBase : ActionBase {
 
     var pipeDiameterInMillimeter = UnitUtils.ConvertFromInternalUnits(pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).AsDouble(), UnitTypeId.Millimeters);
 
-    // pipeLength comes back in feet, while minimumPipeLength stays in meters.
+    // Both lengths come back in feet.
     GetPipeLength(pipeDiameterInMillimeter, maxPipeLengthInMeter, out var pipeLength, out var minimumPipeLength);
 
     var maxPipeLengthInFeet = UnitUtils.ConvertToInternalUnits(maxPipeLengthInMeter, UnitTypeId.Meters);
@@ -101,8 +101,8 @@ public abstract class SplittPipeActionBase : ActionBase {
   }
 
   /// <summary>
-  /// Adds a diameter-specific allowance in meters to the maximum and returns it in feet. Example:
-  /// 22 mm at 6 m gives 6.0065 m, with a minimum of 0.053.
+  /// Adds a diameter-specific allowance in meters to the maximum and returns it and the minimum
+  /// piece length in feet. Example: 22 mm at 6 m gives 6.0065 m, with a minimum of 0.053 m.
   /// </summary>
   private void GetPipeLength(double pipeDiameterInMillimeter, double maxPipeLengthInMeter, out double pipeLength, out double minimumPipeLength) {
     // Rounds to one decimal and then floors, so 21.96 mm becomes 22 and 22.04 mm also becomes 22.
@@ -184,6 +184,7 @@ public abstract class SplittPipeActionBase : ActionBase {
         throw new NotSupportedException($"Unknown diameter '{pipeDiameterInMillimeter}' (interpreted as '{diameter}')");
     }
     pipeLength = UnitUtils.ConvertToInternalUnits(maxPipeLengthInMeter, UnitTypeId.Meters);
+    minimumPipeLength = UnitUtils.ConvertToInternalUnits(minimumPipeLength, UnitTypeId.Meters);
   }
 
   private static void GetConnectors(Pipe pipe, XYZ xyz1, ref Connector originConnector1, ref Connector originConnector2, ref Connector targetConnector1, ref Connector targetConnector2) {

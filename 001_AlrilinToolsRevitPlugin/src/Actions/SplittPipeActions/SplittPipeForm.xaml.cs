@@ -40,6 +40,12 @@ public partial class SplittPipeForm : UserControl {
   }
 
   private void SplittButton_Click(object sender, RoutedEventArgs e) {
+    // Enter presses Split without the box losing focus, so the range is checked here too.
+    if (!IsValidTextLength(PipeLengthText.Text)) {
+      this.PipeLengthText.Background = Brushes.MistyRose;
+      return;
+    }
+
     var window = Window.GetWindow(this);
     window.DialogResult = true;
     window.Close();
@@ -85,8 +91,7 @@ public partial class SplittPipeForm : UserControl {
   }
 
   /// <summary>
-  /// The range is checked only when focus leaves the box, so typed text can be out of range while
-  /// Split is still enabled.
+  /// Marks an out-of-range length and disables Split when focus leaves the box.
   /// </summary>
   private void PipeLengthText_LostFocus(object sender, RoutedEventArgs e) {
     if (!IsValidTextLength(PipeLengthText.Text)) {
