@@ -33,8 +33,6 @@ namespace Autodesk.Revit.DB
             _connectors = connectors.ToList();
         }
 
-        public int Size => _connectors.Count;
-
         public IEnumerator<Connector> GetEnumerator() => _connectors.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -7,10 +7,8 @@ namespace Autodesk.Revit.DB
 {
     public enum TransactionStatus
     {
-        Uninitialized,
         Started,
-        Committed,
-        RolledBack
+        Committed
     }
 
     public enum FailureSeverity
@@ -82,8 +80,8 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// Changes to the in-memory model take effect at once; the transaction only keeps its name,
-    /// status and failure handling options.
+    /// Changes to the in-memory model take effect at once; the transaction only keeps its failure
+    /// handling options.
     /// </summary>
     public class Transaction : IDisposable
     {
@@ -95,30 +93,13 @@ namespace Autodesk.Revit.DB
 
         public Transaction(Document document, string name)
         {
-            Name = name;
         }
 
-        public string Name { get; private set; }
+        public TransactionStatus Start() => TransactionStatus.Started;
 
-        public TransactionStatus Status { get; private set; }
+        public TransactionStatus Start(string name) => TransactionStatus.Started;
 
-        public TransactionStatus Start()
-        {
-            Status = TransactionStatus.Started;
-            return Status;
-        }
-
-        public TransactionStatus Start(string name)
-        {
-            Name = name;
-            return Start();
-        }
-
-        public TransactionStatus Commit()
-        {
-            Status = TransactionStatus.Committed;
-            return Status;
-        }
+        public TransactionStatus Commit() => TransactionStatus.Committed;
 
         public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
 
