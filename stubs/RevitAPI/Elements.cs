@@ -203,12 +203,6 @@ namespace Autodesk.Revit.DB
             MEPModel = new MEPModel(new ConnectorManager(this, connectorOrigins));
         }
 
-        public FamilyInstance(Document document, FamilySymbol symbol, params XYZ[] connectorOrigins)
-            : this(document, symbol.Name, symbol.Category.BuiltInCategory, connectorOrigins)
-        {
-            ChangeTypeId(symbol.Id);
-        }
-
         public MEPModel MEPModel { get; }
     }
 
