@@ -154,11 +154,10 @@ namespace Autodesk.Revit.UI
             get => _current;
             set
             {
-                var oldValue = _current;
-                _current = value;
-                if (oldValue != value)
+                if (_current != value)
                 {
-                    CurrentChanged?.Invoke(this, new ComboBoxCurrentChangedEventArgs(oldValue, value));
+                    _current = value;
+                    CurrentChanged?.Invoke(this, new ComboBoxCurrentChangedEventArgs(value));
                 }
             }
         }
@@ -257,13 +256,10 @@ namespace Autodesk.Revit.UI.Events
 {
     public class ComboBoxCurrentChangedEventArgs : EventArgs
     {
-        public ComboBoxCurrentChangedEventArgs(ComboBoxMember oldValue, ComboBoxMember newValue)
+        public ComboBoxCurrentChangedEventArgs(ComboBoxMember newValue)
         {
-            OldValue = oldValue;
             NewValue = newValue;
         }
-
-        public ComboBoxMember OldValue { get; }
 
         public ComboBoxMember NewValue { get; }
     }

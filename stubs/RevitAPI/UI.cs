@@ -34,14 +34,7 @@ namespace Autodesk.Revit.UI
 
     public class RevitCommandId
     {
-        private RevitCommandId(int id)
-        {
-            Id = id;
-        }
-
-        public int Id { get; }
-
-        public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) => new RevitCommandId((int)postableCommand);
+        public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) => new RevitCommandId();
     }
 
     public class UIDocument
