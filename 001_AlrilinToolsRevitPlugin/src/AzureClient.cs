@@ -11,9 +11,9 @@ namespace Alrilin.Tools.RevitPlugin
 {
     internal class AzureClient
     {
-        private const string _assetsBlobBaseUrl = "https://storage.example/assets/";
+        private readonly string _assetsBlobBaseUrl;
         private const string _assetsBlobSas = "?YOUR_ASSETS_SAS_TOKEN";
-        private const string _pluginBaseUrl = "https://storage.example/plugin/";
+        private readonly string _pluginBaseUrl;
         private const string _pluginBlobSas = "?YOUR_PLUGIN_SAS_TOKEN";
         private const string _pluginReleaseNotes = "ReleaseNotes.new.xml";
         private const string _pluginSettings = "Settings.new.xml";
@@ -23,6 +23,17 @@ namespace Alrilin.Tools.RevitPlugin
 
         private AzureClientProgress _azureProgress;
         private System.Windows.Window _azureProgressWindow;
+
+        /// <summary>
+        /// The plugin files lie under the storage address from appsettings.json plus "plugin/",
+        /// the uploads under it plus "assets/".
+        /// </summary>
+        internal AzureClient()
+        {
+            var storageUrl = new AppConfiguration("appsettings.json").GetAppSetting(Constants.AppSettingsStorageUrl);
+            _assetsBlobBaseUrl = storageUrl + "assets/";
+            _pluginBaseUrl = storageUrl + "plugin/";
+        }
 
         internal ReleaseNotes GetReleaseNotes()
         {

@@ -30,6 +30,7 @@ namespace Alrilin.Tools.RevitPlugin
         // AppSettings keys
         internal static string AppSettingsPluginDirectory = "PluginDirectory";
         internal static string AppSettingsDataDirectory = "DataDirectory";
+        internal static string AppSettingsStorageUrl = "StorageUrl";
 
         #endregion
     }

@@ -19,6 +19,9 @@ namespace Alrilin.Tools.RevitPlugin
         public string PluginDirectory {
             get; set;
         }
+        public string StorageUrl {
+            get; set;
+        }
     }
 
     /// <summary>
