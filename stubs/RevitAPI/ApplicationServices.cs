@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
+using Autodesk.Revit.DB.Plumbing;
 
 namespace Autodesk.Revit.ApplicationServices
 {
@@ -33,8 +34,9 @@ namespace Autodesk.Revit.ApplicationServices
     }
 
     /// <summary>
-    /// The running Revit as seen by a command. Opening a file gives a document named after it; the
-    /// stand-in reads no Revit file.
+    /// The running Revit as seen by a command. Opening a file gives a document named after it, with
+    /// an element for each line "PipeType: name", "FlexPipeType: name" or "ViewSchedule: name" of
+    /// the file; the stand-in reads no Revit file.
     /// </summary>
     public class Application : ControlledApplication
     {
@@ -52,7 +54,25 @@ namespace Autodesk.Revit.ApplicationServices
                 throw new Exceptions.FileNotFoundException("The file " + fileName + " does not exist.");
             }
 
-            return new Document(Path.GetFileNameWithoutExtension(fileName));
+            var document = new Document(Path.GetFileNameWithoutExtension(fileName));
+            foreach (var line in File.ReadAllLines(fileName))
+            {
+                var name = line.Substring(line.IndexOf(':') + 1).Trim();
+                if (line.StartsWith("PipeType:"))
+                {
+                    new PipeType(document, name);
+                }
+                else if (line.StartsWith("FlexPipeType:"))
+                {
+                    new FlexPipeType(document, name);
+                }
+                else if (line.StartsWith("ViewSchedule:"))
+                {
+                    new ViewSchedule(document, name);
+                }
+            }
+
+            return document;
         }
     }
 }
