@@ -1,6 +1,7 @@
 // Plays Revit's part for the add-in, with the Revit API stand-in: starts it through
 // AlrilinPlugin.OnStartup, lists the ribbon it builds and, given a button's name, runs that
-// button's command over an empty document as a click in Revit does.
+// button's command over an empty document as a click in Revit does, then lists the document's
+// elements. A disabled button is not run, as in Revit.
 // Usage: RevitHost [language] [Revit build] [button name]
 using System;
 using System.Linq;
@@ -56,11 +57,23 @@ namespace RevitHost
                 .SelectMany(item => item is PulldownButton pulldown ? pulldown.GetItems() : new[] { item as PushButton })
                 .Single(b => b != null && b.Name == args[2]);
 
+            if (!button.Enabled)
+            {
+                Console.WriteLine($"{button.Name} is disabled.");
+                return 1;
+            }
+
             var command = (IExternalCommand)Assembly.LoadFrom(button.AssemblyName).CreateInstance(button.ClassName);
-            var commandData = new ExternalCommandData(new UIApplication(new Application(language, versionBuild), new UIDocument(new Document("Project"))));
+            var document = new Document("Project");
+            var commandData = new ExternalCommandData(new UIApplication(new Application(language, versionBuild), new UIDocument(document)));
             string message = null;
             var result = command.Execute(commandData, ref message, new ElementSet());
             Console.WriteLine($"{button.Name}: {result}");
+            foreach (var element in new FilteredElementCollector(document))
+            {
+                Console.WriteLine($"  {element.GetType().Name}: {element.Name}");
+            }
+
             return 0;
         }
     }
