@@ -37,8 +37,9 @@ namespace Alrilin.Shared.Core
         /// </summary>
         /// <typeparam name="T">Type of the model.</typeparam>
         /// <param name="fileName">Name of the file.</param>
+        /// <param name="extraTypes">Types that were used as known types for serialization.</param>
         /// <returns>Instane of type T or null if the deserialization failed.</returns>
-        public T DeSerializeObject<T>(string fileName)
+        public T DeSerializeObject<T>(string fileName, Type[] extraTypes = null)
         {
             // A null or empty name returns default(T); a missing file or malformed JSON throws
             // rather than returning null.
@@ -50,9 +51,8 @@ namespace Alrilin.Shared.Core
             T obj;
             using (FileStream fileStream = File.OpenRead(fileName))
             {
-                // No known types are passed here, so types that were written via extraTypes may
-                // fail to read back.
-                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
+                // The same known types as for writing let derived types read back.
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T), extraTypes);
                 obj = (T)serializer.ReadObject(fileStream);
             }
 

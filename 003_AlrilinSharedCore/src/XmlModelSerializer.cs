@@ -47,8 +47,9 @@ namespace Alrilin.Shared.Core
         /// </summary>
         /// <typeparam name="T">Type of the model.</typeparam>
         /// <param name="fileName">Name of the file.</param>
+        /// <param name="extraTypes">Types that were used as known types for serialization.</param>
         /// <returns>Instane of type T or null if the deserialization failed.</returns>
-        public T DeSerializeObject<T>(string fileName)
+        public T DeSerializeObject<T>(string fileName, Type[] extraTypes = null)
         {
             // A null or empty name returns default(T); a missing file or invalid XML throws rather
             // than returning null.
@@ -65,9 +66,8 @@ namespace Alrilin.Shared.Core
             // off feeds the serializer.
             using (StringReader stringReader = new StringReader(xmlDocument.OuterXml))
             {
-                // Unlike writing, no extra types are given, so derived types written via
-                // extraTypes may fail to read back.
-                XmlSerializer formatter = new XmlSerializer(typeof(T));
+                // The same extra types as for writing let derived types read back.
+                XmlSerializer formatter = new XmlSerializer(typeof(T), extraTypes);
                 using (XmlTextReader reader = new XmlTextReader(stringReader))
                 {
                     reader.XmlResolver = null;

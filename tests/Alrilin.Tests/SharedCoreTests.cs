@@ -14,19 +14,31 @@ public class SharedCoreTests
     {
         public string Key { get; set; }
         public List<string> Values { get; set; }
+        public object Part { get; set; }
+    }
+
+    public class Part
+    {
+        public string Name { get; set; }
     }
 
     [Fact]
-    public void XmlModelSerializerWritesAModelAndReadsItBack()
+    public void ModelSerializersWriteAModelAndReadItBackWithItsExtraTypes()
     {
         var file = Path.GetTempFileName();
         var serializer = new XmlModelSerializer();
+        var extraTypes = new[] { typeof(Part) };
 
-        serializer.SerializeObject(new Entry { Key = "A", Values = new List<string> { "1", "2" } }, Type.EmptyTypes, file);
-        var entry = serializer.DeSerializeObject<Entry>(file);
+        serializer.SerializeObject(new Entry { Key = "A", Values = new List<string> { "1", "2" }, Part = new Part { Name = "P" } }, extraTypes, file);
+        var entry = serializer.DeSerializeObject<Entry>(file, extraTypes);
 
         Assert.Equal("A", entry.Key);
         Assert.Equal(new[] { "1", "2" }, entry.Values);
+        Assert.Equal("P", ((Part)entry.Part).Name);
+
+        new JsonModelSerializer().SerializeObject(new Entry { Key = "B", Part = new Part { Name = "Q" } }, extraTypes, file);
+        entry = new JsonModelSerializer().DeSerializeObject<Entry>(file, extraTypes);
+        Assert.Equal("Q", ((Part)entry.Part).Name);
         File.Delete(file);
     }
 
