@@ -142,7 +142,8 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>
         /// Copies the elements into the destination document. A copied element whose name already
-        /// stands there for the same kind of element arrives as "Name 2".
+        /// stands there for the same kind of element arrives as "Name 2", unless the options' handler
+        /// answers to use the destination's element instead.
         /// </summary>
         public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options)
         {
@@ -156,6 +157,13 @@ namespace Autodesk.Revit.DB
             {
                 var copy = sourceDocument.GetElement(id).Copy();
                 var name = copy.Name;
+                var destination = destinationDocument.Elements.FirstOrDefault(e => e.GetType() == copy.GetType() && e.Name == name);
+                if (destination != null && options.DuplicateTypeNamesHandler?.OnDuplicateTypeNamesFound(new DuplicateTypeNamesHandlerArgs()) == DuplicateTypeAction.UseDestinationTypes)
+                {
+                    copied.Add(destination.Id);
+                    continue;
+                }
+
                 for (var number = 2; destinationDocument.Elements.Any(e => e.GetType() == copy.GetType() && e.Name == name); number++)
                 {
                     name = copy.Name + " " + number;

@@ -181,9 +181,9 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
             if (copyIds.Count() < 1)
                 return;
 
+            // No duplicate type handler is set, so a type whose name is already in the project
+            // arrives with the " 2" suffix for the update below.
             var copyOptions = new CopyPasteOptions();
-            // On a duplicate name the project's type is kept.
-            copyOptions.SetDuplicateTypeNamesHandler(new CopyUseDestination());
             ElementTransformUtils.CopyElements(templateDocument, copyIds, activeDocument, Transform.Identity, copyOptions);
 
             if (!updateExistingPipes)
