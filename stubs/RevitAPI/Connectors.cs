@@ -56,7 +56,7 @@ namespace Autodesk.Revit.DB
 
         public int Id { get; }
 
-        public XYZ Origin { get; }
+        public XYZ Origin { get; private set; }
 
         public ConnectorType ConnectorType => ConnectorType.End;
 
@@ -73,6 +73,21 @@ namespace Autodesk.Revit.DB
             connector.MEPSystem = system;
             _references.Add(connector);
             connector._references.Add(this);
+        }
+
+        /// <summary>
+        /// A connector that moves away from the spot where it was joined is no longer connected.
+        /// </summary>
+        internal void MoveTo(XYZ origin)
+        {
+            if (origin.IsAlmostEqualTo(Origin))
+            {
+                return;
+            }
+
+            _references.ForEach(c => c._references.Remove(this));
+            _references.Clear();
+            Origin = origin;
         }
     }
 
@@ -113,6 +128,7 @@ namespace Autodesk.Revit.DB
             ReferenceLevel = level;
             _location = new LocationCurve(Line.CreateBound(start, end));
             ConnectorManager = new ConnectorManager(this, new[] { start, end });
+            _location.CurveChanged = () => ConnectorManager.Connectors.ToList().ForEach(c => c.MoveTo(_location.Curve.GetEndPoint(c.Id)));
         }
 
         public override string Name

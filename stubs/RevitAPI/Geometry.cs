@@ -54,12 +54,27 @@ namespace Autodesk.Revit.DB
 
     public class LocationCurve : Location
     {
+        private Curve _curve;
+
         public LocationCurve(Curve curve)
         {
-            Curve = curve;
+            _curve = curve;
         }
 
-        public Curve Curve { get; }
+        /// <summary>
+        /// Setting the curve moves the owner's end connectors with it.
+        /// </summary>
+        public Curve Curve
+        {
+            get => _curve;
+            set
+            {
+                _curve = value;
+                CurveChanged?.Invoke();
+            }
+        }
+
+        internal System.Action CurveChanged { get; set; }
     }
 
     public class Transform

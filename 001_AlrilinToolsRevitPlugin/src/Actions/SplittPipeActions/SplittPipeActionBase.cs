@@ -7,8 +7,8 @@ namespace Alrilin.Tools.RevitPlugin.Actions.SplittPipeActions;
 
 public abstract class SplittPipeActionBase : ActionBase {
   /// <summary>
-  /// Cuts one piece of at most the chosen length off the end point 1 side of the pipe and returns
-  /// the remainder as newPipe. Returns false when the pipe already fits or has no location curve;
+  /// Shortens the pipe to one piece of at most the chosen length at its end point 2 and returns the
+  /// remainder, from end point 1 to the cut, as newPipe. Returns false when the pipe already fits or has no location curve;
   /// each call commits one transaction.
   /// </summary>
   protected bool TrySplittPipe(Document document, Pipe pipe, double maxPipeLengthInMeter, out Pipe newPipe) {
@@ -74,6 +74,8 @@ public abstract class SplittPipeActionBase : ActionBase {
     transaction.Start(GetText("SplittAlrilinPipe", Math.Round(pipeLengthInMeter, 3)));
     // Modify document within a transaction
     newPipe = Pipe.Create(document, pipe.PipeType.Id, document.GetElement(pipe.ReferenceLevel.Id).Id, originConnector1, xyz);
+    // The original pipe now starts at the cut point, which frees its end point 1 for the new pipe.
+    locationCurve.Curve = Line.CreateBound(xyz, xyz2);
 
     var target = GetConnector(pipe, xyz);
     var aim = GetConnector(newPipe, xyz);
