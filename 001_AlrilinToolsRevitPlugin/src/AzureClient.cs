@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using Alrilin.Tools.RevitPlugin.Model;
 using Alrilin.Tools.RevitPlugin.Resources;
@@ -23,6 +24,7 @@ namespace Alrilin.Tools.RevitPlugin
 
         private AzureClientProgress _azureProgress;
         private System.Windows.Window _azureProgressWindow;
+        private Exception _downloadError;
 
         /// <summary>
         /// The plugin files lie under the storage address from appsettings.json plus "plugin/",
@@ -87,6 +89,8 @@ namespace Alrilin.Tools.RevitPlugin
                 Icon = BitmapFrame.Create(new Uri(Constants.ImagePackPath + "Logo-Alrilin.ico"))
             };
             var result = _azureProgressWindow.ShowDialog();
+            if (_downloadError != null)
+                throw _downloadError;
             if (result.HasValue && result.Value == false)
             {
                 try
@@ -135,6 +139,8 @@ namespace Alrilin.Tools.RevitPlugin
                 Icon = BitmapFrame.Create(new Uri(Constants.ImagePackPath + "Logo-Alrilin.ico"))
             };
             var result = _azureProgressWindow.ShowDialog();
+            if (_downloadError != null)
+                throw _downloadError;
             if (result.HasValue && result.Value == false)
             {
                 try
@@ -154,17 +160,17 @@ namespace Alrilin.Tools.RevitPlugin
         {
             try
             {
-                UploadFile(errorReport);
+                UploadFile(errorReport).GetAwaiter().GetResult();
             }
             catch (Exception) { }
         }
 
         internal void UploadFeedback(FileInfo feedback)
         {
-            UploadFile(feedback);
+            UploadFile(feedback).GetAwaiter().GetResult();
         }
 
-        private async void UploadFile(FileInfo fileToUpload)
+        private async Task UploadFile(FileInfo fileToUpload)
         {
             string content = null;
             using (var reader = fileToUpload.OpenText())
@@ -178,7 +184,8 @@ namespace Alrilin.Tools.RevitPlugin
                 httpContent.Headers.Add("x-ms-blob-type", "BlockBlob");
 
                 var uploadUrl = _assetsBlobBaseUrl + fileToUpload.Name + _assetsBlobSas;
-                var response = await httpClient.PutAsync(uploadUrl, httpContent);
+                // The caller waits on the UI thread, so the rest runs on a pool thread.
+                var response = await httpClient.PutAsync(uploadUrl, httpContent).ConfigureAwait(false);
                 response.EnsureSuccessStatusCode();
             }
         }
@@ -196,6 +203,8 @@ namespace Alrilin.Tools.RevitPlugin
         private void Client_DownloadFileCompleted(object? sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
             _azureProgress.ProgressValue = 0;
+            // A failed download is thrown once the dialog is closed, so no broken file is handed on.
+            _downloadError = e.Error;
 
             if (!_azureProgressWindow.DialogResult.HasValue)
             {
