@@ -49,6 +49,11 @@ public class SearchAndImportAction : ImportBase, IExternalCommand
             // command fail.
             throw;
         }
+        finally
+        {
+            // Warnings are suppressed only while this command imports.
+            commandData.Application.Application.FailuresProcessing -= SuppressWarnings;
+        }
         return Result.Succeeded;
     }
 
