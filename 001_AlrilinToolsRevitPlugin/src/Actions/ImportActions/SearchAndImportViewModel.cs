@@ -21,6 +21,7 @@ public class SearchAndImportViewModel : ViewModelBase
 {
     private readonly IMessenger _messenger;
     private int _timerCounter;
+    private Timer? _timer;
     private ObservableCollection<SearchAndImportCheckboxItem>? _pipeItems;
     private ObservableCollection<SearchAndImportCheckboxItem>? _familyItems;
     private SearchAndImportCheckboxItem? _familySelectedItem;
@@ -115,18 +116,19 @@ public class SearchAndImportViewModel : ViewModelBase
         {
             _familySearchText = value;
             OnPropertyChanged(nameof(FamilySearchText));
-            var timerCallback = new TimerCallback(state =>
+            var dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+            var timerCallback = new TimerCallback(state => dispatcher.InvokeAsync(() =>
             {
                 // Each keystroke starts a one-second timer that carries its own sequence number.
                 // Only the timer matching the latest counter filters, so typing a, b, c filters
-                // once, with timer 3.
+                // once, with timer 3, on the UI thread that the search text was typed on.
                 if (_timerCounter == (int)state!)
                 {
                     FilterFamilies();
                 }
-            });
-            // The timer object is not kept, and its callback runs on a thread-pool thread.
-            new System.Threading.Timer(timerCallback, ++_timerCounter, 1000, Timeout.Infinite);
+            }));
+            // The latest timer is kept, so it is not collected before it fires.
+            _timer = new System.Threading.Timer(timerCallback, ++_timerCounter, 1000, Timeout.Infinite);
         }
     }
 
