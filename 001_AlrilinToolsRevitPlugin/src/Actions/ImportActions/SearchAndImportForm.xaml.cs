@@ -60,6 +60,14 @@ public partial class SearchAndImportForm : UserControl
                     TaskScheduler.FromCurrentSynchronizationContext())
 .ContinueWith(a =>
             {
+                // A failed download or extraction is shown, and the lists stay empty.
+                if (a.Exception != null)
+                {
+                    Mouse.OverrideCursor = Cursors.Arrow;
+                    new ErrorReport.ErrorReportForm(new ErrorReport.ErrorReport(a.Exception.InnerException!)).ShowDialog();
+                    return;
+                }
+
                 ((SearchAndImportViewModel)DataContext!).LoadData(extractDirectory!);
 
                 // Set back to arrow
