@@ -74,7 +74,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        internal System.Action CurveChanged { get; set; }
+        internal Action CurveChanged { get; set; }
     }
 
     public class Transform

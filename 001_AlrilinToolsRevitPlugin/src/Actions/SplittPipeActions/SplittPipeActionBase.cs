@@ -8,8 +8,8 @@ namespace Alrilin.Tools.RevitPlugin.Actions.SplittPipeActions;
 public abstract class SplittPipeActionBase : ActionBase {
   /// <summary>
   /// Shortens the pipe to one piece of at most the chosen length at its end point 2 and returns the
-  /// remainder, from end point 1 to the cut, as newPipe. Returns false when the pipe already fits or has no location curve;
-  /// each call commits one transaction.
+  /// remainder, from end point 1 to the cut, as newPipe. Returns false when the pipe already fits
+  /// or has no location curve; each call commits one transaction.
   /// </summary>
   protected bool TrySplittPipe(Document document, Pipe pipe, double maxPipeLengthInMeter, out Pipe newPipe) {
     newPipe = null;
