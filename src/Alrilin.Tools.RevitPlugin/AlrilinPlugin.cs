@@ -150,11 +150,11 @@ namespace Alrilin.Tools.RevitPlugin
 
             Log.Debug("Created import buttons.");
 
-            var splittConnectionsPanel = application.CreateRibbonPanel(
+            var supportingFunctionsPanel = application.CreateRibbonPanel(
                 tabName,
                 ResourceText.SupportingFunctions);
 
-            AddAdditionalButtons(splittConnectionsPanel, assemblyFullPath);
+            AddAdditionalButtons(supportingFunctionsPanel, assemblyFullPath);
 
             Log.Debug("Created additional buttons.");
 
@@ -479,10 +479,10 @@ namespace Alrilin.Tools.RevitPlugin
                 ToolTip = string.Empty
             };
 
-            var splittPipesSplitButton = ribbonPanel.AddItem(pullDownWebsite) as PulldownButton;
-            splittPipesSplitButton!.ItemText = ResourceText.AlrilinWebsite;
+            var websitePullDownButton = ribbonPanel.AddItem(pullDownWebsite) as PulldownButton;
+            websitePullDownButton!.ItemText = ResourceText.AlrilinWebsite;
 
-            splittPipesSplitButton!.AddPushButton(
+            websitePullDownButton!.AddPushButton(
                                         GetPushButtonData(
                                         assemblyFullPath,
                                         ResourceText.OpenConfiguratorSite,
@@ -490,7 +490,7 @@ namespace Alrilin.Tools.RevitPlugin
                                         ResourceText.OpenConfiguratorSiteToolTip,
                                         "Logo-Alrilin-Configurator.png"));
 
-            splittPipesSplitButton!.AddPushButton(
+            websitePullDownButton!.AddPushButton(
                                         GetPushButtonData(
                                         assemblyFullPath,
                                         ResourceText.OpenBIMSite,
@@ -498,7 +498,7 @@ namespace Alrilin.Tools.RevitPlugin
                                         ResourceText.OpenBIMSiteTooltip,
                                         "Logo-Alrilin.png"));
 
-            splittPipesSplitButton!.AddPushButton(
+            websitePullDownButton!.AddPushButton(
                                         GetPushButtonData(
                                         assemblyFullPath,
                                         ResourceText.OpenToolsSite,
@@ -577,24 +577,24 @@ namespace Alrilin.Tools.RevitPlugin
         /// With no release notes this returns an empty list. A per-language list may itself be
         /// null, which the caller checks for.
         /// </summary>
-        private List<string>? GetNotesLocalized(Model.ReleaseNotes? releaeNotes)
+        private List<string>? GetNotesLocalized(Model.ReleaseNotes? releaseNotes)
         {
-            if (releaeNotes == null)
+            if (releaseNotes == null)
             {
                 return new List<string>();
             }
 
             if (LanguageSelector.Instance.UILanguage == LanguageSelector.Languages.DE)
             {
-                return releaeNotes.NotesDE;
+                return releaseNotes.NotesDE;
             }
             else if (LanguageSelector.Instance.UILanguage == LanguageSelector.Languages.FR)
             {
-                return releaeNotes.NotesFR;
+                return releaseNotes.NotesFR;
             }
             else if (LanguageSelector.Instance.UILanguage == LanguageSelector.Languages.IT)
             {
-                return releaeNotes.NotesIT;
+                return releaseNotes.NotesIT;
             }
             else
             {

@@ -14,12 +14,12 @@ namespace Alrilin.Tools.RevitPlugin
         /// </summary>
         internal static bool IsNewPluginVersionAvailable(int webMajorPart, int webMinorPart, int webBuildPart)
         {
-            var osgcDataVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+            var alrilinDataVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
 
-            if (webMajorPart > osgcDataVersionInfo.FileMajorPart
-                || (webMajorPart == osgcDataVersionInfo.FileMajorPart && webMinorPart > osgcDataVersionInfo.FileMinorPart)
-                || (webMajorPart == osgcDataVersionInfo.FileMajorPart && webMinorPart == osgcDataVersionInfo.FileMinorPart
-                && webBuildPart > osgcDataVersionInfo.FileBuildPart))
+            if (webMajorPart > alrilinDataVersionInfo.FileMajorPart
+                || (webMajorPart == alrilinDataVersionInfo.FileMajorPart && webMinorPart > alrilinDataVersionInfo.FileMinorPart)
+                || (webMajorPart == alrilinDataVersionInfo.FileMajorPart && webMinorPart == alrilinDataVersionInfo.FileMinorPart
+                && webBuildPart > alrilinDataVersionInfo.FileBuildPart))
             {
                 return true;
             }
