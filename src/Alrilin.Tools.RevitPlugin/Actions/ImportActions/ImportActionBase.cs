@@ -153,15 +153,13 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
 
             if (IsPipeSystemIncluded)
             {
-                var templateName = TemplateName;
-
                 // Load template
                 Document templateDocument = null;
                 try
                 {
                     // Single throws InvalidOperationException on zero or several matching
                     // templates; only Revit's FileNotFoundException takes the retry path.
-                    var templateFilePath = Directory.GetFiles(extractDirectory, templateName).Single();
+                    var templateFilePath = Directory.GetFiles(extractDirectory, TemplateName).Single();
                     templateDocument = commandData.Application.Application.OpenDocumentFile(templateFilePath);
                 }
                 catch (Autodesk.Revit.Exceptions.FileNotFoundException exception)

@@ -161,7 +161,7 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
         private static void ImportTypes<T>(Document templateDocument, Document activeDocument, bool updateExistingPipes, Func<Element, bool> predicate)
         {
             ICollection<ElementId> copyIds;
-            var importetTypes = new List<string>();
+            var importedTypes = new List<string>();
             using (var pipeElements = new FilteredElementCollector(templateDocument)
                        .OfClass(typeof(T)))
             {
@@ -173,7 +173,7 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
                     .ForEach(e =>
                     {
                         copyIds.Add(e.Id);
-                        importetTypes.Add(e.Name);
+                        importedTypes.Add(e.Name);
                     });
             }
 
@@ -193,17 +193,17 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
             {
                 // Only pipes and flex pipes have a swap path; any other type argument throws once
                 // updating is on.
-                UpdateExistingPipes<Pipe, PipeType>(activeDocument, importetTypes);
+                UpdateExistingPipes<Pipe, PipeType>(activeDocument, importedTypes);
             }
             else if (typeof(T) == typeof(FlexPipeType))
             {
-                UpdateExistingPipes<FlexPipe, FlexPipeType>(activeDocument, importetTypes);
+                UpdateExistingPipes<FlexPipe, FlexPipeType>(activeDocument, importedTypes);
             }
             else
                 throw new NotImplementedException($"Type {typeof(T)} is not yet implemented.");
         }
 
-        private static void UpdateExistingPipes<I, T>(Document activeDocument, List<string> importetTypes)
+        private static void UpdateExistingPipes<I, T>(Document activeDocument, List<string> importedTypes)
             where I : MEPCurve
             where T : ElementType
         {
@@ -211,7 +211,7 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
             // names.
             foreach (var pipe in new FilteredElementCollector(activeDocument)
                        .OfClass(typeof(I))
-                       .Where(e => importetTypes.Contains(e.Name))
+                       .Where(e => importedTypes.Contains(e.Name))
                        .Cast<I>()
                        .ToList())
             {
@@ -219,16 +219,16 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
                 // exists.
                 if (new FilteredElementCollector(activeDocument)
                         .OfClass(typeof(T))
-                        .FirstOrDefault(x => x.Name == ((Element) pipe).Name + Suffix) is T newPipeType)
+                        .FirstOrDefault(x => x.Name == pipe.Name + Suffix) is T newPipeType)
                 {
-                    ((Element) pipe).ChangeTypeId(newPipeType.Id);
+                    pipe.ChangeTypeId(newPipeType.Id);
                 }
             }
 
             // Prefix match again: type "RN X" is picked when an imported name starts with it.
             var oldPipeTypes = new FilteredElementCollector(activeDocument)
                 .OfClass(typeof(T))
-                .Where(e => importetTypes.Any(n => n.StartsWith(e.Name)))
+                .Where(e => importedTypes.Any(n => n.StartsWith(e.Name)))
                 .Cast<T>()
                 .ToList();
 
@@ -265,7 +265,6 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
             var newTypes = new FilteredElementCollector(activeDocument)
                 .WherePasses(new LogicalOrFilter(filterList))
                 .OfType<FamilySymbol>()
-                .Cast<FamilySymbol>()
                 .Where(t => t.FamilyName.StartsWith(Constants.RNPrefix)).ToList();
 
             var instances = new FilteredElementCollector(activeDocument)
@@ -316,7 +315,6 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
             new FilteredElementCollector(activeDocument)
                 .WherePasses(new LogicalOrFilter(filterList))
                 .OfType<FamilySymbol>()
-                .Cast<FamilySymbol>()
                 .Where(t => t.FamilyName.StartsWith(Constants.RNPrefix) && t.Name.EndsWith(Suffix)).ToList()
                 .ForEach(t => t.Name = WithoutSuffix(t.Name));
         }
