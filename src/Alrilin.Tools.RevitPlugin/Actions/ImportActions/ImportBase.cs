@@ -35,7 +35,7 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
 
                 if (failureOptions != null)
                 {
-                    failureOptions.SetFailuresPreprocessor(new WarningSupressor());
+                    failureOptions.SetFailuresPreprocessor(new WarningSuppressor());
                     transaction.SetFailureHandlingOptions(failureOptions);
                 }
 

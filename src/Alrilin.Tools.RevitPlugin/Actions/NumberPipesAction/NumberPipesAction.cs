@@ -147,7 +147,7 @@ public class NumberPipesAction : ActionBase, IExternalCommand
             {
                 // The preprocessor keeps Revit warnings raised by the Mark changes from
                 // interrupting the transaction.
-                failureHandlingOptions.SetFailuresPreprocessor(new Actions.ImportActions.WarningSupressor());
+                failureHandlingOptions.SetFailuresPreprocessor(new Actions.ImportActions.WarningSuppressor());
                 transaction.SetFailureHandlingOptions(failureHandlingOptions);
             }
 
