@@ -185,8 +185,7 @@ public class NumberPipesAction : ActionBase, IExternalCommand
                 while (pipeTree.Children.Any())
                 {
                     // There is either no child or just one child has not been numbered yet.
-                    var notNumberedYetPipe = pipeTree.Children.Single(p => p.PipeNumber == "{NUMBER}");
-                    pipeTree = notNumberedYetPipe;
+                    pipeTree = pipeTree.Children.Single(p => p.PipeNumber == "{NUMBER}");
 
                     // Set pipe number:
                     pipeTree.PipeNumber = prefix + counter++;

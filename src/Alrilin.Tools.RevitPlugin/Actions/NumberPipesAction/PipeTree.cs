@@ -31,7 +31,7 @@ internal class PipeTree
     /// Read live from the element each time, converted from Revit internal feet to millimetres,
     /// e.g. 3.2808 ft gives about 1000 mm.
     /// </summary>
-    private double PipeLengthInMilimeter => UnitUtils.ConvertFromInternalUnits(
+    private double PipeLengthInMillimeter => UnitUtils.ConvertFromInternalUnits(
         Pipe.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsDouble(), UnitTypeId.Millimeters);
 
     internal double PipeTotalLengthParent { get; }
@@ -39,7 +39,7 @@ internal class PipeTree
     /// <summary>
     /// Example: a 2000 mm pipe under a parent whose total is 5000 mm gives 7000 mm.
     /// </summary>
-    internal double PipeTotalLength => PipeTotalLengthParent + PipeLengthInMilimeter;
+    internal double PipeTotalLength => PipeTotalLengthParent + PipeLengthInMillimeter;
 
     internal PipeTree Parent { get; set; }
 
