@@ -14,7 +14,7 @@ namespace Alrilin.Tools.RevitPlugin
 
         public string DownloadTextValue
         {
-            get { return DownloadText.Text;; }
+            get { return DownloadText.Text; }
             set { DownloadText.Text = value; }
         }
 

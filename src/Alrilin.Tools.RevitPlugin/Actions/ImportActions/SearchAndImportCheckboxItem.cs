@@ -30,7 +30,7 @@ public class SearchAndImportCheckboxItem : ViewModelBase
             // family or its preview.
             if (FamilyImageUrl != null)
             {
-                _messenger.NotifyColleagues("CHECKED", this);
+                _messenger.NotifyColleagues(SearchAndImportForm.MESSAGE_CHECKED, this);
             }
 
             OnPropertyChanged(nameof(IsChecked));

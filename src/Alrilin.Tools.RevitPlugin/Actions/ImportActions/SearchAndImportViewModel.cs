@@ -205,19 +205,19 @@ public class SearchAndImportViewModel : ViewModelBase
         PipeItems = new ObservableCollection<SearchAndImportCheckboxItem>(pipeItems);
 
         var serializer = new JsonModelSerializer();
-        var familyitems = new List<SearchAndImportCheckboxItem>();
+        var familyItems = new List<SearchAndImportCheckboxItem>();
         var media = new List<string>();
         var systemNames = new List<string>();
         // Families are found in all subfolders. If two files share a name, only the first one
         // found is kept.
         dataDirectory.GetFiles("*.rfa", SearchOption.AllDirectories).ToList().ForEach(f =>
         {
-            if (!familyitems.Any(i => i.Text == f.Name))
+            if (!familyItems.Any(i => i.Text == f.Name))
             {
                 // Every .rfa needs a .json with the same name beside it holding the product
                 // metadata.
                 var additionalData = serializer.DeSerializeObject<FamilyAdditionalData>(f.FullName.Replace(".rfa", ".json"));
-                familyitems.Add(new SearchAndImportCheckboxItem(_messenger)
+                familyItems.Add(new SearchAndImportCheckboxItem(_messenger)
                 {
                     Text = f.Name,
                     FileInfo = f,
@@ -231,7 +231,7 @@ public class SearchAndImportViewModel : ViewModelBase
             }
         });
 
-        FamilyItems = new ObservableCollection<SearchAndImportCheckboxItem>(familyitems);
+        FamilyItems = new ObservableCollection<SearchAndImportCheckboxItem>(familyItems);
         // Sorting happens before Distinct, and Distinct keeps the order, so the filter lists come
         // out sorted with no duplicates.
         Media = new ObservableCollection<string>(media.OrderBy(i => i).Distinct());
