@@ -20,14 +20,14 @@ internal class PluginData
         if (dataPath.Exists)
         {
             var pipeFiles = dataPath.GetFiles("*.rte");
-            var opti = dataPath.GetDirectories("Opti*");
+            var optiDirectories = dataPath.GetDirectories("Opti*");
             // The folder counts as complete only when it holds at least one .rte file and at least
             // one Opti* subfolder. Anything less is treated as a broken extraction.
-            if (pipeFiles.Any() && opti.Any())
+            if (pipeFiles.Any() && optiDirectories.Any())
             {
                 // Each Opti* subfolder must hold at least one RN*.rfa file. A single empty
                 // subfolder forces a fresh download.
-                var optiComplete = opti.All(opti => opti.GetFiles("RN*.rfa").Any());
+                var optiComplete = optiDirectories.All(opti => opti.GetFiles("RN*.rfa").Any());
                 if (optiComplete)
                 {
                     return dataPath.FullName;

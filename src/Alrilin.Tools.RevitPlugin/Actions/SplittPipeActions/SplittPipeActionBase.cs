@@ -73,7 +73,7 @@ public abstract class SplittPipeActionBase : ActionBase {
 
     transaction.Start(GetText("SplittAlrilinPipe", Math.Round(pipeLengthInMeter, 3)));
     // Modify document within a transaction
-    newPipe = Pipe.Create(document, pipe.PipeType.Id, document.GetElement(pipe.ReferenceLevel.Id).Id, originConnector1, xyz);
+    newPipe = Pipe.Create(document, pipe.PipeType.Id, pipe.ReferenceLevel.Id, originConnector1, xyz);
     // The original pipe now starts at the cut point, which frees its end point 1 for the new pipe.
     locationCurve.Curve = Line.CreateBound(xyz, xyz2);
 
