@@ -16,7 +16,7 @@ namespace Alrilin.Shared.Core
         /// <summary>
         /// Writes the exception text.
         /// </summary>
-        /// <param name="nameSpace">The namespace that the error has occured in.</param>
+        /// <param name="nameSpace">The namespace that the error has occurred in.</param>
         /// <param name="exceptionText">The exception text.</param>
         public void WriteExceptionText(string nameSpace, string exceptionText)
         {

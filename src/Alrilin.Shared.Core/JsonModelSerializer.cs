@@ -10,7 +10,7 @@ namespace Alrilin.Shared.Core
     public class JsonModelSerializer
     {
         /// <summary>
-        /// Seriales the model.
+        /// Serializes the model.
         /// </summary>
         /// <typeparam name="T">The datatype of the model.</typeparam>
         /// <param name="model">The model.</param>
@@ -38,7 +38,7 @@ namespace Alrilin.Shared.Core
         /// <typeparam name="T">Type of the model.</typeparam>
         /// <param name="fileName">Name of the file.</param>
         /// <param name="extraTypes">Types that were used as known types for serialization.</param>
-        /// <returns>Instane of type T or null if the deserialization failed.</returns>
+        /// <returns>Instance of type T or null if the deserialization failed.</returns>
         public T DeSerializeObject<T>(string fileName, Type[] extraTypes = null)
         {
             // A null or empty name returns default(T); a missing file or malformed JSON throws

@@ -236,7 +236,7 @@ namespace Alrilin.Tools.RevitPlugin
                                         assemblyFullPath,
                                         "Optipress-Aquaplus",
                                         typeof(ImportAquaplusAction),
-                                        string.Format("{0}{1}{1}{2}", string.Format(ResourceText.ButtonSystemAndFamilyTooltip, "Optipress-Aquaplus"), Environment.NewLine, ResourceText.ButtonAqualusTooltip),
+                                        string.Format("{0}{1}{1}{2}", string.Format(ResourceText.ButtonSystemAndFamilyTooltip, "Optipress-Aquaplus"), Environment.NewLine, ResourceText.ButtonAquaplusTooltip),
                                         "Logo-Optipress-Aquaplus.ico",
                                         string.Format("{0}_{1}.jpg", "Optipress-Aquaplus", LanguageSelector.Instance.UILanguage.ToString())));
 

@@ -111,12 +111,12 @@ namespace Alrilin.Tools.RevitPlugin.Actions.ImportActions
         /// <returns></returns>
         private TaskDialogResult RequestImport()
         {
-            var mainInstruction = GetText("ImportDataIntoProjectDetailled");
+            var mainInstruction = GetText("ImportDataIntoProjectDetailed");
             var mainContent = GetText("ImportDataIntoProjectDescription", AlrilinName, Environment.NewLine);
 
             if (!IsPipeSystemIncluded)
             {
-                mainInstruction = GetText("ImportDataWithoutPipeTypeIntoProjectDetailled");
+                mainInstruction = GetText("ImportDataWithoutPipeTypeIntoProjectDetailed");
                 mainContent = GetText("ImportDataWithoutPipeTypeIntoProjectDescription", AlrilinName, Environment.NewLine);
             }
 
