@@ -15,16 +15,13 @@ namespace Autodesk.Revit.DB
     {
         None,
         Warning,
-        Error,
-        DocumentCorruption
+        Error
     }
 
     public enum FailureProcessingResult
     {
         Continue,
-        ProceedWithRollBack,
-        ProceedWithCommit,
-        WaitForUserInput
+        ProceedWithRollBack
     }
 
     public class FailureMessageAccessor
@@ -113,37 +110,15 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum DuplicateTypeAction
-    {
-        UseDestinationTypes,
-        Abort
-    }
-
-    public class DuplicateTypeNamesHandlerArgs
-    {
-    }
-
-    public interface IDuplicateTypeNamesHandler
-    {
-        DuplicateTypeAction OnDuplicateTypeNamesFound(DuplicateTypeNamesHandlerArgs args);
-    }
-
     public class CopyPasteOptions
     {
-        public IDuplicateTypeNamesHandler DuplicateTypeNamesHandler { get; private set; }
-
-        public void SetDuplicateTypeNamesHandler(IDuplicateTypeNamesHandler handler)
-        {
-            DuplicateTypeNamesHandler = handler;
-        }
     }
 
     public static class ElementTransformUtils
     {
         /// <summary>
         /// Copies the elements into the destination document. A copied element whose name already
-        /// stands there for the same kind of element arrives as "Name 2", unless the options' handler
-        /// answers to use the destination's element instead.
+        /// stands there for the same kind of element arrives as "Name 2".
         /// </summary>
         public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options)
         {
@@ -157,13 +132,6 @@ namespace Autodesk.Revit.DB
             {
                 var copy = sourceDocument.GetElement(id).Copy();
                 var name = copy.Name;
-                var destination = destinationDocument.Elements.FirstOrDefault(e => e.GetType() == copy.GetType() && e.Name == name);
-                if (destination != null && options.DuplicateTypeNamesHandler?.OnDuplicateTypeNamesFound(new DuplicateTypeNamesHandlerArgs()) == DuplicateTypeAction.UseDestinationTypes)
-                {
-                    copied.Add(destination.Id);
-                    continue;
-                }
-
                 for (var number = 2; destinationDocument.Elements.Any(e => e.GetType() == copy.GetType() && e.Name == name); number++)
                 {
                     name = copy.Name + " " + number;

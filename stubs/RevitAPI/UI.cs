@@ -82,11 +82,7 @@ namespace Autodesk.Revit.UI
 
     public enum TaskDialogIcon
     {
-        TaskDialogIconNone,
-        TaskDialogIconWarning,
-        TaskDialogIconError,
-        TaskDialogIconInformation,
-        TaskDialogIconShield
+        TaskDialogIconInformation
     }
 
     [Flags]
@@ -148,7 +144,6 @@ namespace Autodesk.Revit.UI.Selection
 {
     public enum ObjectType
     {
-        Nothing,
         Element
     }
 
